@@ -19,7 +19,7 @@ public class ViewerTests
     [Fact]
     public void StartShowsTheTitleAndTheStartButtonWithThePlaceholder()
     {
-        MainPage page = Open("http://127.0.0.1/index.html");
+        MainPage page = Open();
 
         Assert.Equal("iPWebCam Central", On(() => page.label3.Content));
         Assert.Equal("Start True True Images/webcam-icon.png", Shown(page));
@@ -31,7 +31,7 @@ public class ViewerTests
         TextWriter error = Console.Error;
         var script = new StringWriter();
         Console.SetError(script);
-        Open("http://127.0.0.1/index.html");
+        Open();
         Deployment.Current.Dispatcher.BeginInvoke(() => throw new InvalidOperationException("bad \"quote\"\r\nline"));
 
         // The report is queued while the failure is handled, so it runs before a second queued action.
@@ -95,7 +95,7 @@ public class ViewerTests
         return view;
     }
 
-    private static MainPage Open(string address) => On(() =>
+    private static MainPage Open(string address = "http://127.0.0.1/index.html") => On(() =>
     {
         HtmlPage.Document.DocumentUri = new Uri(address);
         var app = new App();

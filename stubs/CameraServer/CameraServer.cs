@@ -20,7 +20,7 @@ public static class CameraServer
         {
             for (int next = 0; ; )
             {
-                HttpListenerContext context = await listener.GetContextAsync();
+                var context = await listener.GetContextAsync();
                 if (authorization != null && context.Request.Headers["Authorization"] != authorization)
                 {
                     context.Response.StatusCode = 401;
