@@ -42,7 +42,7 @@ public class Application
 
     public event EventHandler<ApplicationUnhandledExceptionEventArgs> UnhandledException;
 
-    // Shown is loaded.
+    // The page is loaded once shown.
     public UIElement RootVisual
     {
         get;
@@ -66,7 +66,7 @@ public class Application
     }
 
     // Creates the embedded XAML's elements, the root being the component; with nothing drawn, no tree is
-    // kept and property elements (Grid.RowDefinitions) are skipped.
+    // kept, and property elements (Grid.RowDefinitions) and layout attributes are skipped.
     public static void LoadComponent(object component, Uri resourceLocator)
     {
         var names = new Dictionary<string, object>();
@@ -87,7 +87,6 @@ public class Application
                 }
                 else if (item.GetType().GetProperty(name) is { } property)
                 {
-                    // Layout attributes have no property.
                     property.SetValue(item, property.PropertyType == typeof(ImageSource)
                         ? new BitmapImage(new Uri(attribute.Value, UriKind.Relative))
                         : attribute.Value);
