@@ -1,4 +1,4 @@
-// Does the Silverlight plug-in's part. Arguments: PAGE-ADDRESS [USERNAME [PASSWORD]]
+// Does the Silverlight plug-in's part. Arguments: PAGE-ADDRESS USERNAME PASSWORD
 using System.Windows;
 using System.Windows.Browser;
 using System.Windows.Media.Imaging;
@@ -13,11 +13,10 @@ dispatcher.BeginInvoke(() =>
 {
     app = new App();
     app.RaiseStartup();
-    Find("txtUsername").Text = args.ElementAtOrDefault(1) ?? "";
-    Find("txtPassword").Password = args.ElementAtOrDefault(2) ?? "";
+    Find("txtUsername").Text = args[1];
+    Find("txtPassword").Password = args[2];
     var timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(100) };
     timer.Tick += Show;
-    Show(null, null);
     timer.Start();
 });
 while (Console.ReadLine() != null)

@@ -20,6 +20,8 @@ namespace SilverLightiPWebCamViewer
 
         private bool isViewerStarted;
 
+        private bool isDownloading;
+
         public MainPage()
         {
             InitializeComponent();
@@ -92,6 +94,7 @@ namespace SilverLightiPWebCamViewer
 
                 // read async - send request!
                 downloader.OpenReadAsync(url);
+                isDownloading = true;
             }
             catch (Exception)
             {
@@ -101,6 +104,7 @@ namespace SilverLightiPWebCamViewer
         // read callback
         void downloader_OpenReadCompleted(object sender, OpenReadCompletedEventArgs e)
         {
+            isDownloading = false;
             if (e.Error == null)
             {
                 // A response arriving after Stop is discarded so the placeholder stays.
@@ -135,7 +139,11 @@ namespace SilverLightiPWebCamViewer
         {
             if (!isViewerStarted)
             {
-                timer.Start();
+                // A pending download restarts the timer itself.
+                if (!isDownloading)
+                {
+                    timer.Start();
+                }
                 isViewerStarted = true;
                 this.btnStart.Content = "Stop";
                 // Credentials are reread on every tick, so the fields are locked while viewing.

@@ -11,7 +11,6 @@ using Xunit;
 
 namespace SilverLightiPWebCamViewer.Tests;
 
-// Drives App on the stand-in's dispatcher as the Silverlight plug-in does.
 public class ViewerTests
 {
     private static readonly byte[][] Frames = [[0xFF, 0xD8, 0xFF, 1], [0xFF, 0xD8, 0xFF, 2]];
@@ -28,16 +27,14 @@ public class ViewerTests
     [Fact]
     public void AnUnhandledErrorIsReportedToThePageByScript()
     {
-        TextWriter error = Console.Error;
         var script = new StringWriter();
         Console.SetError(script);
         Open();
         Deployment.Current.Dispatcher.BeginInvoke(() => throw new InvalidOperationException("bad \"quote\"\r\nline"));
 
-        // The report is queued while the failure is handled, so it runs before a second queued action.
+        // The report is queued while the error is handled.
         On(() => 0);
         On(() => 0);
-        Console.SetError(error);
         Assert.StartsWith("throw new Error(\"Unhandled Error in Silverlight Application bad 'quote'\\nline", script.ToString());
         Assert.EndsWith("\");\n", script.ToString());
     }
@@ -74,7 +71,24 @@ public class ViewerTests
         Press(view);
     }
 
-    // Serves the frames behind cam/pw on a free port, opens the page there and presses Start.
+    [Fact]
+    public void StopAndStartDuringADownloadKeepOneDownloadAtATime()
+    {
+        // A page stopped by an earlier test sends one more request.
+        Thread.Sleep(100);
+        var camera = new TcpListener(IPAddress.Loopback, 0);
+        camera.Start();
+        MainPage view = Open($"http://127.0.0.1:{((IPEndPoint)camera.LocalEndpoint).Port}/");
+        Press(view);
+        Assert.True(camera.AcceptSocketAsync().Wait(10000));
+        Press(view);
+        Press(view);
+        Thread.Sleep(500);
+        Press(view);
+        Assert.False(camera.Pending());
+    }
+
+    // Serves the frames behind cam/pw, opens the page there and presses Start.
     private static MainPage View(string page, string password, params byte[][] frames)
     {
         var free = new TcpListener(IPAddress.Loopback, 0);

@@ -1,4 +1,4 @@
-// Stand-in for the Silverlight runtime: the controls. Nothing is drawn; a host reads their properties.
+// Stand-in for the Silverlight runtime: the controls, drawing nothing.
 using System.Windows.Media.Imaging;
 
 namespace System.Windows.Controls;
@@ -42,14 +42,14 @@ public class Image : FrameworkElement
 {
     public event EventHandler<ExceptionRoutedEventArgs> ImageFailed;
 
-    // Bytes that are neither JPEG nor PNG fail at once, as a broken picture does.
+    // Bytes that are neither JPEG nor PNG fail as a broken picture.
     public ImageSource Source
     {
         get;
         set
         {
             field = value;
-            if (value is BitmapImage { Bytes: not (null or [0xFF, 0xD8, 0xFF, ..] or [0x89, 0x50, 0x4E, 0x47, ..]) })
+            if (value is BitmapImage { Bytes: not (null or [0xFF, 0xD8, 0xFF, ..] or [0x89, 0x50, ..]) })
             {
                 this.ImageFailed?.Invoke(this, new ExceptionRoutedEventArgs());
             }

@@ -1,4 +1,4 @@
-// Stand-in for the Silverlight runtime: the page's one thread, also its downloads' synchronization context.
+// Stand-in for the Silverlight runtime: the page's thread, also its downloads' context, and timer.
 using System.Collections.Concurrent;
 
 namespace System.Windows.Threading;

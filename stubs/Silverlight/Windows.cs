@@ -53,7 +53,6 @@ public class Application
         }
     }
 
-    // The host's calls.
     public void RaiseStartup() => this.Startup?.Invoke(this, new StartupEventArgs());
 
     public void RaiseExit() => this.Exit?.Invoke(this, EventArgs.Empty);
@@ -65,8 +64,7 @@ public class Application
         return args.Handled;
     }
 
-    // Creates the embedded XAML's elements, the root being the component; with nothing drawn, no tree is
-    // kept, and property elements (Grid.RowDefinitions) and layout attributes are skipped.
+    // Creates the embedded XAML's elements, the root being the component; no tree is kept.
     public static void LoadComponent(object component, Uri resourceLocator)
     {
         var names = new Dictionary<string, object>();
